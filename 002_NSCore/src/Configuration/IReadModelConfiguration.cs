@@ -1,0 +1,6 @@
+namespace NS.Core.Configuration;
+
+public interface IReadModelConfiguration
+{
+    string[] EventTypes { get; set; }
+}
