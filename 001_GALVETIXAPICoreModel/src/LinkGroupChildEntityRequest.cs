@@ -4,7 +4,7 @@ using System;
 
 #endregion
 
-namespace GALVETIX.API.Core.Model;
+namespace NS.API.Core.Model;
 
 /// <summary>
 /// Carries only the identifier of the entity to link to a group.

@@ -4,7 +4,7 @@ using System;
 
 #endregion
 
-namespace GALVETIX.API.Core.Model;
+namespace NS.API.Core.Model;
 
 public sealed class UpsertGroupRequest
 {

@@ -93,7 +93,7 @@ namespace NS.Core.Domain.ProcessManagers
                 }
                 else if (isMark)
                 {
-                    var siteMarkRepo = await _siteMarkEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
+                    var siteMarkRepo = _siteMarkEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
 
                     // The mark stream keeps the mark ID, not the notable thing ID, so the site
                     // mark read model is needed to find which item to touch.

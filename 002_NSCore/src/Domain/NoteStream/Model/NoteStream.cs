@@ -1,7 +1,6 @@
 using B3.CQRS.Core.Base;
 using B3.CQRS.Core.CQRS;
 using B3.Data.Core.Dictionaries;
-using B3.Data.Core.Filtering.QueryParsing;
 using B3.Common.ErrorHandling.Exceptions;
 using B3.Common.OtherExtensions;
 using NS.Core.Domain.NoteStream.Commands;

@@ -2,9 +2,7 @@ using B3.CQRS.Core;
 using NS.Core.Domain.Asset.Model;
 using NS.Core.Domain.Asset.Model.ValueObjects;
 using B3.Data.Core.Repositories;
-using B3.CQRS.Core.Error;
 using B3.Common.Logging;
-using B3.Common.Structures;
 using B3.CQRS.Core.ReadModel;
 using Microsoft.Extensions.Options;
 using NS.Core.Configuration;
@@ -55,7 +53,7 @@ namespace NS.Core.Domain.Asset.ReadModel.WriteHandlers
 
             // The status type is looked up by the friendly ID taken from the event; its friendly
             // ID and colour are copied into the read model.
-            var assetStatusType = await (await _assetStatusTypeEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag)).GetByFriendlyID(asset.AssetStatusTypeFriendlyID, true);
+            var assetStatusType = await _assetStatusTypeEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag).GetByFriendlyID(asset.AssetStatusTypeFriendlyID, true);
 
             SiteAsset siteAsset = new SiteAsset {
                 _id = assetID,
@@ -75,7 +73,7 @@ namespace NS.Core.Domain.Asset.ReadModel.WriteHandlers
                 DateUpdated = domainEvent!.Created,
             };
 
-            var siteAssetEntityRepository = await _siteAssetEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
+            var siteAssetEntityRepository = _siteAssetEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
             try
             {
                 await siteAssetEntityRepository.Upsert(siteAsset);

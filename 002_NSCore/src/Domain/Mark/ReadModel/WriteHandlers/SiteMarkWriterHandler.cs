@@ -1,8 +1,6 @@
 using B3.CQRS.Core;
 using B3.Data.Core.Repositories;
-using B3.CQRS.Core.Error;
 using B3.Common.Logging;
-using B3.Common.Structures;
 using B3.CQRS.Core.ReadModel;
 using Microsoft.Extensions.Options;
 using NS.Core.Configuration;
@@ -15,14 +13,7 @@ using NS.Core.Domain.Mark.Model.ValueObjects;
 using NS.Core.Domain.Mark.Events;
 using B3.Data.Core;
 using B3.Common.ErrorHandling.Exceptions;
-using B3.Data.Core.FriendlyID;
-using B3.Common.OtherExtensions.DictionaryExtensions;
-using B3.Data.Core.Filtering;
 using B3.Data.Core.DapperContrib;
-using B3.Data.Core.DapperContrib.Models;
-using B3.Data.Core.DapperContrib.GraphDB;
-using NS.Core.Enums;
-using NS.Core.Utilities;
 
 namespace NS.Core.Domain.Mark.ReadModel.WriteHandlers
 {
@@ -82,7 +73,7 @@ namespace NS.Core.Domain.Mark.ReadModel.WriteHandlers
             // store tag even if configuration changes midway.
             var noteAPIConfiguration = _noteAPIConfigurationMonitor.CurrentValue;
 
-            var siteMarkEntityRepository = await _siteMarkEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
+            var siteMarkEntityRepository = _siteMarkEntityRepositoryCache.GetRepositoryForTenant(tenantCode, noteAPIConfiguration.ReadModelDataStoreTag);
             try
             {
                 await siteMarkEntityRepository.Upsert(siteMark);
