@@ -66,7 +66,7 @@ public class CoreDomainTests
         var id = Guid.NewGuid();
         await Assert.ThrowsAsync<SimpleFriendlyException>(() =>
             _dispatcher.SendCommand(new SaveNote { AggregateID = id, Note = NewNote(Guid.NewGuid(), "lost") }, Tenant));
-        Assert.Empty(await _store.GetEvents(Tenant, id));
+        Assert.Empty(await _store.GetEvents(Tenant, nameof(NoteStream), id));
     }
 
     [Fact]

@@ -55,12 +55,12 @@ namespace NS.UI.DataAccess.Cache
         }
 
         /// <summary>
-        /// This returns every cached record whatever its type, and silently skips records that fail
+        /// This returns every cached record stored as type T, and silently skips records that fail
         /// to deserialize as T.
         /// </summary>
         public async Task<T[]> GetFromCache<T>()
         {
-            var items = await _store.GetAll<CachedItem>();
+            var items = (await _store.GetAll<CachedItem>()).Where(q => q.ItemType == typeof(T).FullName);
             //We are just getting the one type from the cache, as designed, so no reason for the deserializer to need to know about inheritance
             List<T> results = new List<T>();
 

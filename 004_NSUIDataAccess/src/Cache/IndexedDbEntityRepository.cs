@@ -1,5 +1,5 @@
-using TELTATRO.Data.Core;
-using TELTATRO.Data.Core.Repositories;
+using B3.Data.Core;
+using B3.Data.Core.Repositories;
 
 namespace NS.UI.DataAccess.Cache
 {
@@ -64,9 +64,9 @@ namespace NS.UI.DataAccess.Cache
             return await _cache.GetFromCache<TEntity>();
         }
 
-        public Task<IEnumerable<TEntity>> GetBy(string fieldName, object fieldValue, bool shouldTrimBeforeComparing = false)
+        public Task<IEnumerable<TEntity>> GetBy(string fieldName, object fieldValue, bool includeManualDTOConversion = false)
         {
-            throw new NotSupportedException();
+            return GetBy(fieldName, fieldValue);
         }
 
         public Task<TEntity> GetByFriendlyID(string friendlyID)
@@ -92,7 +92,7 @@ namespace NS.UI.DataAccess.Cache
         /// Upsert is keyed by entity._id, so it must match the ID that GetByID and Delete are later
         /// called with.
         /// </summary>
-        public async Task Upsert(TEntity entity, bool isDebugMode = false)
+        public async Task Upsert(TEntity entity, bool includeManualDTOConversion = false)
         {
             await _cache.UpsertInCache<TEntity>(entity._id.ToString(), entity);
         }

@@ -1,5 +1,5 @@
-using TELTATRO.Data.Core;
-using TELTATRO.Data.Core.Repositories;
+using B3.Data.Core;
+using B3.Data.Core.Repositories;
 using System.Collections.Concurrent;
 
 namespace NS.UI.DataAccess.Cache

@@ -44,7 +44,7 @@ namespace NS.UI.DataAccess.Cache;
                 if (item == null)
                     await _dataListRecordCache.DeleteFromCache<TItem>(extendedCacheKey);
                 else
-                    await UpsertInCache(extendedCacheKey, item);
+                    await _dataListRecordCache.UpsertInCache(extendedCacheKey, item);
 
                 return item;
             }

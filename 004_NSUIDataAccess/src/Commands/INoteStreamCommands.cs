@@ -1,13 +1,10 @@
 using Newtonsoft.Json;
 using NS.Core.Domain.NoteStream.Commands;
 using NS.Core.Domain.NoteStream.Model.Parts;
-using NS.Core.Domain.NoteStream.Services;
 using NS.UI.DataAccess.Cache.ViewModels;
 using B3.Common.ErrorHandling;
-using B3.Common.Http;
 using B3.Common.Logging;
 using B3.Common.OtherExtensions;
-using B3.Common.OtherExtensions.Collections;
 using Microsoft.Extensions.Http;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -5,7 +5,6 @@ using NS.Core.Model;
 using System.Text;
 using System.Text.Json.Serialization;
 using System.Text.Json;
-using NS.Core.Exceptions;
 using NS.UI.DataAccess.Commands.APICommands;
 using NS.UI.DataAccess.Cache.ViewModels;
 

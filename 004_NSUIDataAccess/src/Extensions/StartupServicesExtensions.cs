@@ -3,10 +3,8 @@ using System.Text.Json;
 using B3.CQRS.Core.CQRS;
 using B3.CQRS.Core.EventStore;
 using B3.Data.Core.Repositories;
-using B3.Common.BrowserRuntime;
 using B3.Common.Logging;
 using B3.Common.OtherExtensions;
-using B3.Common.ValidationUtilityExtensions;
 using Blazor.ConnectionStatusDetector;
 using DnetIndexedDb;
 using DnetIndexedDb.Fluent;
@@ -34,7 +32,6 @@ using NS.UI.DataAccess.Queries.UIQueries;
 using NS.UI.DataAccess.UIQueries;
 using NS.UI.DataAccess.UIBackgroundTasks.Core;
 using NS.UI.DataAccess.UIBackgroundTasks.Tasks;
-using NS.UI.DataAccess.UIBackgroundTasks.Tasks.Common;
 using Humanizer;
 using B3.Common.SimpleLogging.Console;
 using NS.API.Core.Model;
@@ -75,13 +72,17 @@ public static class StartupServicesExtensions
             .ValidateDataAnnotations();
         services.AddScoped<NoteClientAppConfiguration>();
 
+        // Every NoteStream API client sends NoteClientAppConfiguration.APIKey as X-API-Key.
+        services.AddTransient<NoteStreamAPIKeyDelegatingHandler>();
+        services.ConfigureHttpClientDefaults(builder => builder.AddHttpMessageHandler<NoteStreamAPIKeyDelegatingHandler>());
+
         // When site marks are off, nothing registers IMarkAPICommands or IMarkUICommands. Any
         // consumer of those interfaces then fails to resolve.
         if (supportSiteMarks)
         {
-            services.AddHttpClient<IMarkAPICommands, MarkCommands>(SetNoteStreamAPIHttpClientDefaults);
+            services.AddHttpClient<IMarkAPICommands, Commands.APICommands.MarkCommands>(SetNoteStreamAPIHttpClientDefaults);
             services.AddScoped<IMarkUICommands, MarkUICommands>();
-            services.AddHttpClient<ISiteMarkAPIQueries, SiteMarkQueries>(SetNoteStreamAPIHttpClientDefaults);
+            services.AddHttpClient<ISiteMarkAPIQueries, Queries.APIQueries.SiteMarkQueries>(SetNoteStreamAPIHttpClientDefaults);
             services.AddHttpClient<ISiteMarkCommands, SiteMarkCommands>(SetNoteStreamAPIHttpClientDefaults);
             services.AddScoped<ISiteMarkUIQueries, SiteMarkUIQueries>();
         }
@@ -115,6 +116,7 @@ public static class StartupServicesExtensions
         // IGroupQueries resolves to the offline-aware implementation, not to the GroupQueries
         // class in this library.
         services.AddHttpClient<IGroupQueries, GroupQueriesWithOfflineSupport>(SetNoteStreamAPIHttpClientDefaults);
+        services.AddHttpClient<IGroupThingQueries, GroupThingQueries>(SetNoteStreamAPIHttpClientDefaults);
 
 
         // IEntityRepositoryCache<NoteStreamViewModel, Guid>

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using NS.Core.Domain.Mark.ReadModel;
-using NS.Core.Domain.NotableNotes.ReadModel;
 using NS.UI.DataAccess.Cache.ViewModels;
-using B3.Common.Http;
 using NS.Core.Model;
 using System;
 using System.Linq;

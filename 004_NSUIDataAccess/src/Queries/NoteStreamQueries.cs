@@ -3,7 +3,6 @@ using NS.Core.Domain.NoteStream.Model;
 using NS.Core.Domain.NoteStream.Model.Parts;
 using NS.UI.DataAccess.Cache.ViewModels;
 using Newtonsoft.Json;
-using B3.Common.Http;
 using B3.Common.Logging;
 using NS.Core.Model;
 using System;

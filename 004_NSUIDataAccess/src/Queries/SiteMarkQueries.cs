@@ -2,7 +2,6 @@ using NS.Core.Domain.Mark.Commands;
 using NS.Core.Domain.Mark.ReadModel;
 using NS.UI.DataAccess.Cache.ViewModels;
 using Newtonsoft.Json;
-using B3.Common.Http;
 using B3.Common.Logging;
 using System;
 using System.Net.Http;

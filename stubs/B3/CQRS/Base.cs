@@ -79,7 +79,7 @@ public static class AggregateFactory
         IEventStore eventStore, CancellationToken cancellationToken)
     {
         DomainEvent? last = null;
-        foreach (var e in await eventStore.GetEvents(tenantCode, aggregateID, cancellationToken))
+        foreach (var e in await eventStore.GetEvents(tenantCode, aggregate.GetType().Name, aggregateID, cancellationToken))
         {
             aggregate.ApplyEvent(e);
             last = e;

@@ -36,6 +36,7 @@ public sealed class MessageDispatcher : IMessageDispatcher
     private readonly IEventLogger _eventLogger;
     private readonly Dictionary<Type, Type> _aggregateTypeByCommand = new();
     private readonly Dictionary<(string, Type), List<object>> _subscribers = new();
+    private readonly SemaphoreSlim _oneCommandAtATime = new(1, 1);
 
     public MessageDispatcher(IEventStore eventStore, IEventLogger eventLogger)
     {
@@ -66,12 +67,22 @@ public sealed class MessageDispatcher : IMessageDispatcher
         if (!_aggregateTypeByCommand.TryGetValue(command.GetType(), out var aggregateType))
             throw new InvalidOperationException($"No aggregate handles {command.GetType().Name}.");
 
+        // One command at a time, so two commands on one aggregate never replay the same events.
+        await _oneCommandAtATime.WaitAsync(cancellationToken);
         var aggregate = (StrictAggregate)Activator.CreateInstance(aggregateType)!;
-        await AggregateFactory.Replay(aggregate, command.AggregateID, tenantCode, _eventStore, cancellationToken);
+        List<DomainEvent> events;
+        try
+        {
+            await AggregateFactory.Replay(aggregate, command.AggregateID, tenantCode, _eventStore, cancellationToken);
 
-        // Handle yields lazily: a throwing handler stops here, before anything is stored.
-        var events = aggregate.HandleCommand(command).ToList();
-        await _eventStore.SaveEvents(tenantCode, command.AggregateID, events, cancellationToken);
+            // Handle yields lazily: a throwing handler stops here, before anything is stored.
+            events = aggregate.HandleCommand(command).ToList();
+            await _eventStore.SaveEvents(tenantCode, aggregateType.Name, command.AggregateID, events, cancellationToken);
+        }
+        finally
+        {
+            _oneCommandAtATime.Release();
+        }
 
         foreach (var e in events)
         {

@@ -1,6 +1,6 @@
-using TELTATRO.Common.ErrorHandling.Exceptions;
-using TELTATRO.Common.Logging;
-using TELTATRO.Common.OtherExtensions;
+using B3.Common.ErrorHandling.Exceptions;
+using B3.Common.Logging;
+using B3.Common.OtherExtensions;
 using NS.Core.Domain.Mark.Commands;
 
 

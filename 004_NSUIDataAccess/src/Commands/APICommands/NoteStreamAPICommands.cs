@@ -1,8 +1,7 @@
-using TELTATRO.Common.ErrorHandling.Exceptions;
-using TELTATRO.Common.IO;
-using TELTATRO.Common.Logging;
-using TELTATRO.Common.OtherExtensions;
-using TELTATRO.Data.Core.Dictionaries;
+using B3.Common.ErrorHandling.Exceptions;
+using B3.Common.Logging;
+using B3.Common.OtherExtensions;
+using B3.Data.Core.Dictionaries;
 using Microsoft.Extensions.Options;
 using NS.Core.Configuration;
 using NS.Core.Domain.NoteStream.Commands;

@@ -1,5 +1,4 @@
 using B3.CQRS.Core.CQRS;
-using B3.Data.Core.Repositories.DataKeyFilters;
 using Blazor.ConnectionStatusDetector;
 using DnetIndexedDb;
 using NS.Core.Domain.Mark.Commands;
@@ -8,7 +7,6 @@ using NS.UI.DataAccess.Cache.ViewModels;
 using NS.UI.DataAccess.Commands.APICommands;
 using NS.UI.DataAccess.UIBackgroundTasks.Core;
 using NS.UI.DataAccess.UIBackgroundTasks.Tasks;
-using NS.UI.DataAccess.UIBackgroundTasks.Tasks.Common;
 
 namespace NS.UI.DataAccess.Commands.UICommands;
 

@@ -1,5 +1,4 @@
 using B3.Data.Core.Repositories;
-using B3.Data.Core.Repositories.DataKeyFilters;
 using Blazor.ConnectionStatusDetector;
 using DnetIndexedDb;
 using NS.UI.DataAccess.Cache;

@@ -1,4 +1,4 @@
-using TELTATRO.CQRS.Core.CQRS;
+using B3.CQRS.Core.CQRS;
 using NS.Core.Domain.NoteStream.Commands;
 using NS.Core.Domain.NoteStream.Model.Parts;
 using NS.UI.DataAccess.Commands.APICommands;
