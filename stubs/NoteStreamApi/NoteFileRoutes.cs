@@ -19,7 +19,7 @@ public static class NoteFileRoutes
 
     public static void MapNoteFileRoutes(this IEndpointRouteBuilder app)
     {
-        app.MapPost("NoteFile/AddingThumbnail/{**path}", async (string path, HttpRequest request, NoteFileStore files) =>
+        app.MapPost("NoteFile/AddingThumbnail/{**path}", async (string? path, HttpRequest request, NoteFileStore files) =>
         {
             var file = request.HasFormContentType ? (await request.ReadFormAsync()).Files["file"] : null;
             if (file == null || file.Length == 0) return Error("No file was posted: send it as the multipart form field 'file'.");

@@ -47,7 +47,8 @@ public class DataAccessTests(ApiHost api)
         var queries = client.GetRequiredService<INotableThingUIQueries>();
 
         Assert.Equal(thing.FriendlyID, (await queries.GetByID(Tenant, thing._id)).FriendlyID);
-        Assert.Contains(await queries.GetByFieldValue(Tenant, "OwnedBy", "admin"), q => q._id == thing._id);
+        var online = await queries.GetByFieldValue(Tenant, "OwnedBy", "admin");
+        Assert.Contains(online, q => q._id == thing._id);
 
         // A note stream in the same cache is not a thing.
         var streamID = Guid.NewGuid();
@@ -56,7 +57,7 @@ public class DataAccessTests(ApiHost api)
         client.SetOnline(false);
         Assert.Equal(thing.FriendlyID, (await queries.GetByID(Tenant, thing._id)).FriendlyID);
         var offline = await queries.GetByFieldValue(Tenant, "OwnedBy", "admin");
-        Assert.Equal(thing._id, Assert.Single(offline)._id);
+        Assert.Equal(online.Select(q => q._id).Order(), offline.Select(q => q._id).Order());
     }
 
     [Fact]

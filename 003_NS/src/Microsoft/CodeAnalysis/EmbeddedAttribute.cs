@@ -11,7 +11,7 @@ namespace Microsoft.CodeAnalysis
         AllowMultiple = false,
         Inherited = false)]
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal sealed class EmbeddedAttribute : global::System.Attribute
+    internal sealed partial class EmbeddedAttribute : global::System.Attribute
     {
         /// <summary>Initializes a new instance of the <see cref="EmbeddedAttribute"/> class.</summary>
         public EmbeddedAttribute()

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using GALVETIX.UI.Components.Model;
+using NS.UI.Components;
 
 namespace GALVETIX.UI.Components;
 

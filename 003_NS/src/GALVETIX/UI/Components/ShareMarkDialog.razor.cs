@@ -1,16 +1,13 @@
-using TELTATRO.CQRS.Core;
-using TELTATRO.CRUD.Core.Commands;
-using TELTATRO.Data.Core;
-using TELTATRO.Data.Core.Repository;
-using TELTATRO.Security.Core;
-using TELTATRO.UI.Components.Basic;
+using B3.CQRS.Core;
+using B3.Data.Core;
+using B3.UI.Components.Basic;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using GALVETIX.Core.Model;
-using GALVETIX.Core.Validators;
-using GALVETIX.UI.DataAccess.Commands;
+using NS.Core.Model;
+using NS.Core.Validators;
+using NS.UI.DataAccess.Commands;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Popups;
@@ -32,13 +29,13 @@ namespace GALVETIX.UI.Components
         private IShareCommands ShareCommands { get; set; } = null!;
 
         [Inject]
-        private TELTATRO.Common.SessionState.IUserSessionState UserSessionState { get; set; } = null!;
+        private B3.Common.SessionState.IUserSessionState UserSessionState { get; set; } = null!;
 
         [Inject]
         private SfDialogService DialogService { get; set; } = null!;
 
         [Inject]
-        private TELTATRO.Common.Logging.IErrorLogger ErrorLogger { get; set; } = null!;
+        private B3.Common.Logging.IErrorLogger ErrorLogger { get; set; } = null!;
 
         [Parameter]
         public bool IsVisible { get; set; }
@@ -132,7 +129,7 @@ namespace GALVETIX.UI.Components
             catch (Exception e)
             {
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
         }
 
@@ -174,7 +171,7 @@ namespace GALVETIX.UI.Components
                         // loop below skips them.
                         foreach (string contactFriendlyID in SelectedContactFriendlyIDs.Where(x => _contactList.ContainsKey(x)))
                         {
-                            await ShareCommands.Share(TenantCode, _contactList[contactFriendlyID], _addAMessage, Title ?? "Site Mark", currentUserDisplayName, ShareLinkURI, ShareTypes.ExistingContact);
+                            await ShareCommands.Share(TenantCode, _contactList[contactFriendlyID], _addAMessage, Title ?? "Site Mark", currentUserDisplayName, ShareLinkURI, ShareTypes.SiteMark);
                             sentToContactFriendlyIDs.Add(contactFriendlyID);
                             // Each recipient gets its own alert, and the alert is awaited. The
                             // next share starts only after the user dismisses the previous alert.
@@ -193,14 +190,14 @@ namespace GALVETIX.UI.Components
                         if (contactFriendlyID.Contains("@"))
                         {
                             notifiedVia = "email";
-                            await ShareCommands.Share(TenantCode, new Contact { EmailAddress = contactFriendlyID, ContactFriendlyID = contactFriendlyID }, _addAMessage, Title ?? "Some Thing", currentUserDisplayName, ShareLinkURI, ShareTypes.NewContact);
+                            await ShareCommands.Share(TenantCode, new Contact { EmailAddress = contactFriendlyID, ContactFriendlyID = contactFriendlyID }, _addAMessage, Title ?? "Some Thing", currentUserDisplayName, ShareLinkURI, ShareTypes.SiteMark);
 
                         }
                         else
                         {
                             // Assume SMS
                             notifiedVia = "text message";
-                            await ShareCommands.Share(TenantCode, new Contact { MobilePhone = contactFriendlyID, ContactFriendlyID = contactFriendlyID }, _addAMessage, Title ?? "Some Thing", currentUserDisplayName, ShareLinkURI, ShareTypes.NewContact);
+                            await ShareCommands.Share(TenantCode, new Contact { MobilePhone = contactFriendlyID, ContactFriendlyID = contactFriendlyID }, _addAMessage, Title ?? "Some Thing", currentUserDisplayName, ShareLinkURI, ShareTypes.SiteMark);
                         }
 
                         sentToContactFriendlyIDs.Add(contactFriendlyID);
@@ -216,7 +213,7 @@ namespace GALVETIX.UI.Components
                 // before the failure have already been sent to, so pressing Share again sends to
                 // them a second time.
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
         }
 
@@ -245,7 +242,7 @@ namespace GALVETIX.UI.Components
             catch (Exception e)
             {
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
         }
 
@@ -287,7 +284,7 @@ namespace GALVETIX.UI.Components
             catch (Exception e)
             {
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
             finally
             {
@@ -323,7 +320,7 @@ namespace GALVETIX.UI.Components
             catch (Exception e)
             {
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
             finally
             {
@@ -347,7 +344,7 @@ namespace GALVETIX.UI.Components
             catch (Exception e)
             {
                 _errorMessage = e.Message;
-                ErrorLogger.AddToErrorLog(e, TELTATRO.Common.Logging.LogMetaData.Create(TenantCode));
+                ErrorLogger.AddToErrorLog(e, B3.Common.Logging.LogMetaData.Create(TenantCode));
             }
             finally
             {

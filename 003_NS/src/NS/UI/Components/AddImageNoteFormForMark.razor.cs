@@ -12,6 +12,7 @@ using NS.Core.Domain.Mark.ReadModel;
 using NS.Core.Domain.Mark.Model;
 using B3.Common.Logging;
 using NS.UI.DataAccess.Commands;
+using NS.UI.DataAccess.Commands.UICommands;
 using NS.Core.Configuration;
 using static System.Net.Mime.MediaTypeNames;
 using B3.Common.OtherExtensions;
@@ -42,10 +43,10 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
     private IOptionsSnapshot<NS.Core.Configuration.NoteClientAppConfiguration> NoteClientAppConfigurationSnapshot { get; set; }
 
     [Inject]
-    private INotableThingCommands NotableThingCommands { get; set; }
+    private INotableThingUICommands NotableThingCommands { get; set; }
 
     [Inject]
-    private INoteStreamCommands NoteStreamCommands { get; set; }
+    private INoteStreamUICommands NoteStreamCommands { get; set; }
 
     [Inject]
     private B3.Common.SessionState.IUserSessionState UserSessionState { get; set; }
@@ -66,7 +67,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
 
     private string _errorMessage;
 
-    private MarkTypes _selectedMarkType = MarkTypes.Info;
+    private MarkTypes _selectedMarkType = MarkTypes.InfoMark;
 
     public Guid ComponentID { get; private set; }
 
@@ -346,14 +347,14 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
     private void GreenCheckSelected()
     {
         _errorMessage = null;
-        _selectedMarkType = MarkTypes.GreenCheck;
+        _selectedMarkType = MarkTypes.GreenCheckMark;
 
     }
 
     private void InfoIconSelected()
     {
         _errorMessage = null;
-        _selectedMarkType = MarkTypes.Info;
+        _selectedMarkType = MarkTypes.InfoMark;
 
 
     }
@@ -361,7 +362,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
     private void QuestionMarkSelected()
     {
         _errorMessage = null;
-        _selectedMarkType = MarkTypes.Question;
+        _selectedMarkType = MarkTypes.QuestionMark;
 
     }
 
@@ -448,7 +449,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
         // below has type "submit".
         builder.AddAttribute(43, "type", "button");
         builder.AddAttribute(44, "class", "btn btn-outline-secondary btn-icon");
-        builder.AddAttribute(45, "style", GetButtonStyle(MarkTypes.GreenCheck));
+        builder.AddAttribute(45, "style", GetButtonStyle(MarkTypes.GreenCheckMark));
         builder.AddAttribute(46, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GreenCheckSelected));
         builder.AddMarkupContent(47, "<img src=\"GreenCheck-30.png\" id=\"img_greencheck\" width=\"30\" height=\"30\">");
         builder.CloseElement();
@@ -464,7 +465,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
         builder.OpenElement(56, "button");
         builder.AddAttribute(57, "type", "button");
         builder.AddAttribute(58, "class", "btn btn-outline-secondary btn-icon");
-        builder.AddAttribute(59, "style", GetButtonStyle(MarkTypes.Info));
+        builder.AddAttribute(59, "style", GetButtonStyle(MarkTypes.InfoMark));
         builder.AddAttribute(60, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, InfoIconSelected));
         builder.AddMarkupContent(61, "<img src=\"InfoIcon-30.png\" id=\"img_info\" width=\"30\" height=\"30\">");
         builder.CloseElement();
@@ -472,7 +473,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
         builder.OpenElement(63, "button");
         builder.AddAttribute(64, "type", "button");
         builder.AddAttribute(65, "class", "btn btn-outline-secondary btn-icon");
-        builder.AddAttribute(66, "style", GetButtonStyle(MarkTypes.Question));
+        builder.AddAttribute(66, "style", GetButtonStyle(MarkTypes.QuestionMark));
         builder.AddAttribute(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, QuestionMarkSelected));
         builder.AddMarkupContent(68, "<img src=\"QuestionMark-30.png\" id=\"img_question\" width=\"30\" height=\"30\">");
         builder.CloseElement();

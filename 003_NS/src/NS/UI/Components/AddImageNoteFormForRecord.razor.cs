@@ -5,11 +5,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Threading.Tasks;
-using TELTATRO.Common;
-using TELTATRO.Common.Logging;
-using TELTATRO.Common.OtherExtensions;
-using TELTATRO.Common.SessionState;
-using TELTATRO.UI.Components.Basic.Notifications;
+using B3.Common;
+using B3.Common.Logging;
+using B3.Common.OtherExtensions;
+using B3.Common.SessionState;
 using BlazorCurrentDevice;
 using KristofferStrube.Blazor.FileSystemAccess;
 using Microsoft.AspNetCore.Components;
@@ -22,10 +21,11 @@ using NS.Core.Configuration;
 using NS.Core.Domain.NoteStream.Model.Parts;
 using NS.Core.Domain.Services.ImageProcessing;
 using NS.UI.DataAccess.Commands;
+using NS.UI.DataAccess.Commands.UICommands;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.SplitButtons;
-using TELTATRO.Data.Core.Dictionaries;
+using B3.Data.Core.Dictionaries;
 
 
 namespace NS.UI.Components;
@@ -43,8 +43,8 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
 
     [Inject] private IBlazorCurrentDeviceService BlazorCurrentDeviceService { get; set; }
 
-    [Inject] private INotableThingCommands NotableThingCommands { get; set; }
-    [Inject] private INoteStreamCommands NoteStreamCommands { get; set; }
+    [Inject] private INotableThingUICommands NotableThingCommands { get; set; }
+    [Inject] private INoteStreamUICommands NoteStreamCommands { get; set; }
 
     [Inject] private IUserSessionState UserSessionState { get; set; }
 
@@ -96,7 +96,7 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
             // The form validates this same _noteModel instance, so it must not be replaced after
             // this point.
             _editContext = new Microsoft.AspNetCore.Components.Forms.EditContext(_noteModel);
-            _editContext.SetFieldCssClassProvider(new TELTATRO.UI.Components.Basic.InputComponents.MyFieldCssClassProvider());
+            _editContext.SetFieldCssClassProvider(new B3.UI.Components.Basic.InputComponents.MyFieldCssClassProvider());
             _editContext.OnFieldChanged += (x, y) =>
                 {
                 };
@@ -207,18 +207,24 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
                 using (var client = new HttpClient())
                 using (var content = new MultipartFormDataContent())
                 {
+                    // The stream was just filled by CopyToAsync and sits at its end, and
+                    // StreamContent sends from the position it has when it is made. Without this
+                    // rewind the upload from the file picker would be empty.
+                    memStream.Position = 0;
                     var fileContent = new StreamContent(memStream);
                     content.Add(fileContent, "file", fileName);
                     var urlPath = NoteClientAppConfigurationSnapshot.Value.NoteStreamAPIURL.EnsureNoLastSlash();
                     var url = $"{urlPath}/NoteFile/AddingThumbnail/{ImageRelativeFilePath}";
-                    // The stream was just filled by CopyToAsync and sits at its end, and
-                    // StreamContent sends from the current position. Without this rewind the
-                    // upload from the file picker would be empty.
-                    memStream.Position = 0;
                     var response = await client.PostAsync(url, content);
 
                     var responseString = await response.Content.ReadAsStringAsync();
                     IDictionary<string, object> responseValues = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(responseString);
+
+                    // A refused upload answers with an "error" key and no file.
+                    if (responseValues.ContainsKey("error"))
+                    {
+                        throw new Exception($"An error occurred posting content to {url}.  Error: {responseValues.GetSafeStringValue("error")}");
+                    }
 
 
                     {

@@ -1,23 +1,10 @@
-using B3.Common.Exceptions.Extensions;
-using B3.Common.Extensions;
 using B3.Common.Logging;
-using B3.Common.Logging.Extensions;
 using B3.Common.OtherExtensions;
 using B3.Common.SessionState;
-using B3.Data.Core.BlobStorage;
-using B3.Data.Core.Commands;
 using B3.Data.Core.Dictionaries;
-using B3.Data.Shared.Models;
-using B3.Search.Core;
 using B3.UI.Components.Basic.InputComponents;
-using B3.UI.Components.Basic.Pages.Base;
-using B3.UI.Components.Basic.Theme.Menu.Models;
-using B3.UI.Components.Basic.Theme.TabStrip.Models;
-using B3.UI.Components.Basic.Theme.TabStrip.Services;
-using B3.UI.Components.Basic.Theme.TabStrip.Services.Tabset;
 using BlazorCurrentDevice;
 using KristofferStrube.Blazor.FileSystemAccess;
-using KristofferStrube.Blazor.WebIO;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Routing;
@@ -25,15 +12,10 @@ using Microsoft.Extensions.Options;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using NS.Core.Configuration;
-using NS.Core.Domain.Notables;
-using NS.Core.Domain.Notables.DTO;
 using NS.Core.Domain.NoteStream.Model.Parts;
-using NS.Core.Domain.Services.EmailClient;
 using NS.Core.Domain.Services.ImageProcessing;
-using NS.UI.Challenge.Theming;
 using NS.UI.DataAccess.Commands;
-using NS.UI.DataAccess.Dtos;
-using NS.UI.DataAccess.QueryService;
+using NS.UI.DataAccess.Commands.UICommands;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Popups;
 using Syncfusion.Blazor.SplitButtons;
@@ -55,8 +37,8 @@ namespace NS.UI.Components
         /// without a restart.
         /// </summary>
         [Inject] private IOptionsSnapshot<NoteClientAppConfiguration> NoteClientAppConfigurationSnapshot { get; set; }
-        [Inject] private INotableThingCommands NotableThingCommands { get; set; }
-        [Inject] private INoteStreamCommands NoteStreamCommands { get; set; }
+        [Inject] private INotableThingUICommands NotableThingCommands { get; set; }
+        [Inject] private INoteStreamUICommands NoteStreamCommands { get; set; }
         [Inject] private IUserSessionState UserSessionState { get; set; }
         [Inject] private SfDialogService DialogService { get; set; }
         [Inject] private IFileSystemAccessService FileSystemAccessService { get; set; }
@@ -206,6 +188,12 @@ namespace NS.UI.Components
                     using (var content =
                         new MultipartFormDataContent())
                     {
+                        //We don't want to convert the image again, so because will need memstream again we will need to reset the position.
+                        memStream.Position = 0;
+
+                        // StreamContent sends from, and sizes the file by, the position the stream
+                        // has when it is made. After CopyToAsync the position sits at the end, so
+                        // without the rewind above, the request would not carry the file.
                         var fileContent = new StreamContent(memStream);                        
                         content.Add(fileContent, "file", uploadedFileName);
                         
@@ -213,14 +201,14 @@ namespace NS.UI.Components
                         // stored for the file and its thumbnail below.
                         var serviceURL = $"{NoteClientAppConfigurationSnapshot.Value.NoteStreamAPIURL.EnsureNoLastSlash()}/NoteFile/AddingThumbnail/{ImageRelativeFilePath}";
 
-                        //We don't want to convert the image again, so because will need memstream again we will need to reset the position.
-                        memStream.Position = 0;
-
-                        // StreamContent reads from the stream's current position when the request
-                        // is sent. After CopyToAsync the position sits at the end, so without the
-                        // rewind above, the request would carry an empty file.
                         var response = await client.PostAsync(serviceURL, content);
                         var resultDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(await response.Content.ReadAsStringAsync());
+
+                        // A refused upload answers with an "error" key and no file.
+                        if (resultDictionary.ContainsKey("error"))
+                        {
+                            throw new Exception($"An error occurred posting content to {serviceURL}.  Error: {resultDictionary.GetSafeStringValue("error")}");
+                        }
 
                         // FileAttachments may arrive null or empty, so a list is guaranteed before
                         // Add.

@@ -2,7 +2,6 @@ using Humanizer;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Options;
 using NS.Core.Configuration;
-using NS.Core.Domain.Mark;
 using NS.Core.Domain.Mark.Commands;
 using NS.Core.Domain.Mark.Model;
 using NS.Core.Domain.Mark.Model.ValueObjects;
@@ -10,9 +9,12 @@ using NS.Core.Domain.Mark.ReadModel;
 using NS.Core.Domain.NoteStream.Commands;
 using NS.UI.DataAccess.Commands;
 using NS.UI.DataAccess.Queries;
+using NS.UI.DataAccess.Queries.UIQueries;
+using NS.UI.DataAccess.Commands.UICommands;
+using NS.UI.DataAccess.Cache.ViewModels;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Popups;
-using TELTATRO.Common.Logging;
+using B3.Common.Logging;
 using System.Linq.Expressions;
 
 namespace NS.UI.Components
@@ -28,20 +30,20 @@ namespace NS.UI.Components
         private String _relatedNotableThingTitle;
         private MarkCoordinates _markCoordinates;
         private String _title;
-        private MarkTypes _selectedMarkType = MarkTypes.Info;
+        private MarkTypes _selectedMarkType = MarkTypes.InfoMark;
         private SfDialog _dialog;
         private String? _errorMessage;
         private NoteClientAppConfiguration _clientAppConfiguration;
         private Boolean _isDebugMode;
 
-        [Inject] private ISiteMarkQueries MarkQueries { get; set; }
+        [Inject] private ISiteMarkUIQueries MarkQueries { get; set; }
         [Inject] private IOptionsSnapshot<NoteClientAppConfiguration> NoteClientAppConfigurationSnapshot { get; set; }
-        [Inject] private INoteStreamCommands NoteStreamCommands { get; set; }
-        [Inject] private IMarkCommands MarkCommands { get; set; }
+        [Inject] private INoteStreamUICommands NoteStreamCommands { get; set; }
+        [Inject] private IMarkUICommands MarkCommands { get; set; }
         [Inject] private IErrorLogger ErrorLogger { get; set; }
 
         [EditorRequired, Parameter] public String TenantCode { get; set; }
-        [Parameter] public EventCallback<SiteMark> OnDialogClose { get; set; }
+        [Parameter] public EventCallback<MarkViewModel> OnDialogClose { get; set; }
 
         protected override void OnInitialized()
         {
@@ -98,7 +100,7 @@ namespace NS.UI.Components
             }
         }
 
-        private async Task<SiteMark> CreateNewMark()
+        private async Task<MarkViewModel> CreateNewMark()
         {
             // One ID serves as the aggregate ID of both the mark and its note stream, and is the
             // key used to read the mark back.
@@ -124,7 +126,7 @@ namespace NS.UI.Components
             // The mark must be created before this read, and the note stream below takes its
             // friendly ID and title from the read-back mark, so the order of these three calls
             // matters.
-            SiteMark? siteMark = await MarkQueries.GetByID(TenantCode, newMarkAndNoteStreamID);
+            MarkViewModel? siteMark = await MarkQueries.GetByID(TenantCode, newMarkAndNoteStreamID);
 
             await NoteStreamCommands.SendCreateNoteStreamForMarkCommand(TenantCode, new CreateNoteStreamForMark()
             {
@@ -140,7 +142,7 @@ namespace NS.UI.Components
             return siteMark;
         }
 
-        private async Task CloseDialog(SiteMark? siteMark = null)
+        private async Task CloseDialog(MarkViewModel? siteMark = null)
         {
             try
             {
@@ -166,25 +168,25 @@ namespace NS.UI.Components
         private void RedXSelected()
         {
             _errorMessage = null;
-            _selectedMarkType = MarkTypes.Interference;
+            _selectedMarkType = MarkTypes.RedX;
         }
 
         private void GreenCheckSelected()
         {
             _errorMessage = null;
-            _selectedMarkType = MarkTypes.CommentOrNotice;
+            _selectedMarkType = MarkTypes.GreenCheckMark;
         }
 
         private void InfoIconSelected()
         {
             _errorMessage = null;
-            _selectedMarkType = MarkTypes.Info;
+            _selectedMarkType = MarkTypes.InfoMark;
         }
 
         private void QuestionMarkSelected()
         {
             _errorMessage = null;
-            _selectedMarkType = MarkTypes.Question;
+            _selectedMarkType = MarkTypes.QuestionMark;
         }
     }
 }

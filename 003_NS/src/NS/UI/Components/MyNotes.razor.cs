@@ -1,8 +1,6 @@
 using B3.Common.Logging;
 using B3.Common.OtherExtensions;
 using B3.Data.Core;
-using B3.UI;
-using B3.UI.State;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -12,6 +10,8 @@ using NS.Core.Configuration;
 using NS.Core.Model;
 using NS.UI.DataAccess.Cache.ViewModels;
 using NS.UI.DataAccess.Queries;
+using NS.UI.DataAccess.UIQueries;
+using NS.Core.Domain.Services;
 using System.Linq;
 
 namespace NS.UI.Components;
@@ -29,10 +29,10 @@ public class MyNotes : ComponentBase
 
     [Inject] IErrorLogger ErrorLogger { get; set; }
     [Inject] NavigationManager NavigationManager { get; set; }
-    [Inject] INotableThingQueries NotableThingQueries { get; set; }
+    [Inject] INotableThingUIQueries NotableThingQueries { get; set; }
 
     //crumbs:
-    NotableThingViewModel[] _things = [];
+    NoteThingViewModel[] _things = [];
 
     //state:
     bool _addNotableThingVisible;
@@ -44,9 +44,9 @@ public class MyNotes : ComponentBase
     /// Both filters are re-evaluated on every access: once for Any() and again for the ordered loop
     /// on each render.
     /// </summary>
-    IEnumerable<NotableThingViewModel> SiteThings => _things.Where(q => q.NotableThingType == NotableThingTypes.Site);
+    IEnumerable<NoteThingViewModel> SiteThings => _things.Where(q => q.NotableThingType == NotableThingTypes.Site);
 
-    IEnumerable<NotableThingViewModel> AssetThings => _things.Where(q => q.NotableThingType == NotableThingTypes.Asset);
+    IEnumerable<NoteThingViewModel> AssetThings => _things.Where(q => q.NotableThingType == NotableThingTypes.Asset);
 
     [Parameter]
     public string TenantCode { get; set; }
@@ -167,7 +167,7 @@ public class MyNotes : ComponentBase
         builder.CloseElement();
     }
 
-    void RenderThingLink(RenderTreeBuilder builder, NotableThingViewModel thing)
+    void RenderThingLink(RenderTreeBuilder builder, NoteThingViewModel thing)
     {
         // The region gives this helper its own sequence-number space, so its 0..7 numbers don't
         // clash with the caller's. It is called from both the site and asset loops, each call
@@ -192,10 +192,10 @@ public class MyNotes : ComponentBase
     /// than left blank. The stored value is treated as UTC and shifted into the tenant's configured
     /// time zone, e.g. "Tue 3/4/25, 2:05 PM".
     /// </summary>
-    string FormatUpdated(NotableThingViewModel thing)
+    string FormatUpdated(NoteThingViewModel thing)
     {
         return thing.DateUpdated.GetValueOrDefault()
-            .ToUsersLocalTime(_configuration.TimeZoneName, DateTimeKind.Utc, true)
+            .ToUsersLocalTime(_configuration.TimeZoneName)
             .ToString("ddd M/d/yy, h:mm tt");
     }
 

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json.Linq;
 using NS.Core.Model;
-using NS.Core.Resources;
 using NS.Core.Validators;
 using NS.UI.DataAccess.Commands;
 using Syncfusion.Blazor.DropDowns;
@@ -118,7 +117,7 @@ public partial class ShareNotableThingDialog : ComponentBase
                     {
                         await ShareCommands.Share(TenantCode, _contactList[contactFriendlyID], _addAMessage,
                             Title ?? "Some Thing",
-                            currentUserDisplayName, ShareLinkURI, ShareTypes.EMAIL_AND_SMS);
+                            currentUserDisplayName, ShareLinkURI, ShareTypes.NotableThing);
                         sentToContactFriendlyIDs.Add(contactFriendlyID);
                         // Each recipient raises its own alert, and the next share waits until that
                         // alert is dismissed, so three recipients mean three alerts.
@@ -139,14 +138,14 @@ public partial class ShareNotableThingDialog : ComponentBase
                         notifiedVia = "email";
                         await ShareCommands.Share(TenantCode, new Contact() { EmailAddress = contactFriendlyID, ContactFriendlyID = contactFriendlyID },
                             _addAMessage, Title ?? "Some Thing",
-                            currentUserDisplayName, ShareLinkURI, ShareTypes.EMAIL_AND_SMS);
+                            currentUserDisplayName, ShareLinkURI, ShareTypes.NotableThing);
                     }
                     else
                     {
                         notifiedVia = "text message";
                         await ShareCommands.Share(TenantCode, new Contact() { MobilePhone = contactFriendlyID, ContactFriendlyID = contactFriendlyID },
                             _addAMessage, Title ?? "Some Thing",
-                            currentUserDisplayName, ShareLinkURI, ShareTypes.EMAIL_AND_SMS);
+                            currentUserDisplayName, ShareLinkURI, ShareTypes.NotableThing);
                     }
                     sentToContactFriendlyIDs.Add(contactFriendlyID);
                     await DialogService.AlertAsync($"'{contactFriendlyID}' will be notified via {notifiedVia}", "Cheehoo!");

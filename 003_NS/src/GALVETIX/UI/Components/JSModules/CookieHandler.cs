@@ -4,7 +4,7 @@ namespace GALVETIX.UI.Components.JSModules;
 
 public class CookieHandler : JsModule
 {
-    public override string ModulePath => "./_content/GALVETIX.UI.Components/cookieHandler.js";
+    public override string ModulePath => "./_content/NS.UI.Components/cookieHandler.js";
     public CookieHandler(IJSRuntime jsRuntime) : base(jsRuntime)
     {
     }

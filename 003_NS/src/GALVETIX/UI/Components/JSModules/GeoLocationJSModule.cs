@@ -1,5 +1,5 @@
 using Microsoft.JSInterop;
-using GALVETIX.Core.Domain.NoteStream.Model.Parts;
+using NS.Core.Domain.NoteStream.Model.Parts;
 
 namespace GALVETIX.UI.Components.JSModules;
 
@@ -19,7 +19,7 @@ public class GeoLocationJSModule : IAsyncDisposable
     /// </summary>
     public void LoadJsModule()
     {
-        _moduleTask = new(() => _jsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/GALVETIX.UI.Components/geolocation.js").AsTask());
+        _moduleTask = new(() => _jsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/NS.UI.Components/geolocation.js").AsTask());
     }
     
     public async ValueTask<GeoCoordinates?> GetCoordinates()

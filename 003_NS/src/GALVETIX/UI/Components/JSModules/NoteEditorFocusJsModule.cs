@@ -4,7 +4,7 @@ namespace GALVETIX.UI.Components.JSModules;
 
 internal class NoteEditorFocusJsModule : JsModule
 {
-    public override string ModulePath => "./_content/GALVETIX.UI.Components/noteEditorFocus.js";
+    public override string ModulePath => "./_content/NS.UI.Components/noteEditorFocus.js";
 
     public NoteEditorFocusJsModule(IJSRuntime jsRuntime) : base(jsRuntime)
     {

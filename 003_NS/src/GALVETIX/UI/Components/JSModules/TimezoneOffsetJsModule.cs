@@ -4,7 +4,7 @@ namespace GALVETIX.UI.Components.JSModules;
 
 internal class TimezoneOffsetJsModule : JsModule
 {
-    public override string ModulePath => "./_content/GALVETIX.UI.Components/timezoneOffset.js";
+    public override string ModulePath => "./_content/NS.UI.Components/timezoneOffset.js";
     public TimezoneOffsetJsModule(IJSRuntime jsRuntime) : base(jsRuntime)
     {
     }

@@ -1,4 +1,4 @@
-using GALVETIX.Core.Domain.NoteStream.Model.Parts;
+using NS.Core.Domain.NoteStream.Model.Parts;
 
 namespace GALVETIX.UI.Components.Model;
 

@@ -1,7 +1,7 @@
 #nullable disable
-using TELTATRO.Common.Identity;
-using TELTATRO.Common.SessionState;
-using TELTATRO.Common.Tenancy;
+using B3.Common.Identity;
+using B3.Common.SessionState;
+using B3.Common.Tenancy;
 using Microsoft.JSInterop;
 using NS.UI.Components.JSModules;
 
