@@ -22,6 +22,8 @@ using MarkAggregate = NS.Core.Domain.Mark.Model.Mark;
 using NoteStreamAggregate = NS.Core.Domain.NoteStream.Model.NoteStream;
 
 var builder = WebApplication.CreateBuilder(args);
+// The built client's files, from the app project's output.
+builder.WebHost.UseStaticWebAssets();
 var services = builder.Services;
 
 services.Configure<NoteAPIConfiguration>(builder.Configuration.GetSection("NoteAPIConfiguration"));
@@ -82,6 +84,11 @@ api.MapNotableThingRoutes();
 api.MapNoteStreamAndMarkRoutes();
 api.MapGroupAndChecklistRoutes();
 app.MapNoteFileRoutes();
+
+// The client: its framework files, its wwwroot, and index.html for the addresses of its pages.
+app.UseBlazorFrameworkFiles();
+app.UseStaticFiles();
+app.MapFallbackToFile("index.html");
 
 app.Run();
 

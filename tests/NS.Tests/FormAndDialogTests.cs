@@ -87,7 +87,6 @@ public class FormAndDialogTests(ApiHost api) : ComponentTestContext(api)
         var thingID = Guid.NewGuid();
         var cut = Render<AddNewMarkDialog>(p => p.Add(x => x.TenantCode, Tenant).Add(x => x.OnDialogClose, m => closedWith = m));
         await cut.InvokeAsync(() => cut.Instance.OpenDialog(thingID, "north yard", new MarkCoordinates(10, 10, 20, 30)));
-        cut.Render();
 
         cut.Find("input#Title").Input("Loose rail");
         cut.Find("#img_question").ParentElement!.Click();

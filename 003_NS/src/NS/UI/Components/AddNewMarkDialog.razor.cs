@@ -75,6 +75,8 @@ namespace NS.UI.Components
             _relatedNotableThingTitle = notableThingTitle;
             _markCoordinates = markCoordinates;
             _isVisible = true;
+            // The caller's render does not reach this dialog when its parameters are unchanged.
+            StateHasChanged();
         }
 
         private async Task SaveButtonClicked()
