@@ -32,22 +32,26 @@ public abstract class StrictAggregate
     public Guid AggregateID { get; set; }
 
     public IEnumerable<DomainEvent> HandleCommand(DomainCommand command)
-        => (IEnumerable<DomainEvent>)Invoke(typeof(IHandleCommand<>), command);
+        => (IEnumerable<DomainEvent>)Invoke(typeof(IHandleCommand<>), this, command);
 
     public void ApplyEvent(DomainEvent e)
     {
         AggregateID = e.AggregateID;
-        Invoke(typeof(IApplyEvent<>), e);
+        Invoke(typeof(IApplyEvent<>), this, e);
     }
 
-    private object Invoke(Type openInterface, object message)
+    /// <summary>
+    /// Calls the one method of <paramref name="openInterface"/> closed over the message's type, as the
+    /// target implements it; what that method throws reaches the caller as thrown.
+    /// </summary>
+    internal static object Invoke(Type openInterface, object target, object message, params object[] more)
     {
         var closed = openInterface.MakeGenericType(message.GetType());
-        if (!closed.IsInstanceOfType(this))
-            throw new InvalidOperationException($"{GetType().Name} does not take {message.GetType().Name}.");
+        if (!closed.IsInstanceOfType(target))
+            throw new InvalidOperationException($"{target.GetType().Name} does not take {message.GetType().Name}.");
         try
         {
-            return closed.GetMethods()[0].Invoke(this, [message]);
+            return closed.GetMethods()[0].Invoke(target, [message, .. more]);
         }
         catch (TargetInvocationException ex) when (ex.InnerException != null)
         {

@@ -1,8 +1,6 @@
 // Stand-in for the B3 framework (the maker's CQRS core, which no registry serves): the handler
 // interfaces and the dispatcher that runs a command through its aggregate, stores the events and
 // hands them to the subscribers registered for the tenant.
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using B3.Common.Logging;
 using B3.CQRS.Core.Base;
 using B3.CQRS.Core.EventStore;
@@ -89,17 +87,7 @@ public sealed class MessageDispatcher : IMessageDispatcher
             aggregate.ApplyEvent(e);
             if (!_subscribers.TryGetValue((tenantCode, e.GetType()), out var subscribers)) continue;
             foreach (var subscriber in subscribers)
-            {
-                var apply = typeof(ISubscribeToAsync<>).MakeGenericType(e.GetType()).GetMethods()[0];
-                try
-                {
-                    await (Task)apply.Invoke(subscriber, [e, tenantCode])!;
-                }
-                catch (TargetInvocationException ex) when (ex.InnerException != null)
-                {
-                    ExceptionDispatchInfo.Throw(ex.InnerException);
-                }
-            }
+                await (Task)StrictAggregate.Invoke(typeof(ISubscribeToAsync<>), subscriber, e, tenantCode);
         }
     }
 
