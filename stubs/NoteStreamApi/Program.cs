@@ -12,6 +12,8 @@ using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using NoteStreamApi;
 using NS.Core.Configuration;
+using NS.Core.Domain.Asset.ReadModel;
+using NS.Core.Domain.Asset.ReadModel.WriteHandlers;
 using NS.Core.Domain.Mark.ReadModel;
 using NS.Core.Domain.Mark.ReadModel.WriteHandlers;
 using NS.Core.Domain.ProcessManagers;
@@ -34,6 +36,8 @@ services.AddSingleton<IEventStore, InMemoryEventStore>();
 
 services.AddSingleton<InMemoryRepositoryCache<SiteMark>>();
 services.AddSingleton<IEntityRepositoryCache<SiteMark, Guid>>(sp => sp.GetRequiredService<InMemoryRepositoryCache<SiteMark>>());
+services.AddSingleton<IEntityRepositoryCache<SiteAsset, Guid>, InMemoryRepositoryCache<SiteAsset>>();
+services.AddSingleton<IEntityRepositoryCache<AssetStatusType, Guid>, InMemoryRepositoryCache<AssetStatusType>>();
 services.AddSingleton<NotableThingRepositoryFactory>();
 services.AddSingleton<INotableThingRepositoryFactory>(sp => sp.GetRequiredService<NotableThingRepositoryFactory>());
 services.AddSingleton<InMemoryRepositoryCache<Group>>();
@@ -48,9 +52,10 @@ services.AddSingleton<IMessageDispatcher>(sp =>
     dispatcher.ScanInstanceForCommandHandlers(new MarkAggregate());
     dispatcher.ScanInstanceForCommandHandlers(new AssetAggregate());
 
-    // The server's own subscribers keep the SiteMark read model and each thing's DateUpdated.
+    // The server's own subscribers keep the SiteMark and SiteAsset read models and each thing's DateUpdated.
     var tenantCodes = Tenants.Codes(sp.GetRequiredService<IConfiguration>());
     dispatcher.ScanInstanceForSubscribersPerTenantList(ActivatorUtilities.CreateInstance<SiteMarkWriterHandler>(sp), tenantCodes);
+    dispatcher.ScanInstanceForSubscribersPerTenantList(ActivatorUtilities.CreateInstance<SiteAssetWriterHandler>(sp), tenantCodes);
     dispatcher.ScanInstanceForSubscribersPerTenantList(ActivatorUtilities.CreateInstance<NoteStreamProcessManager>(sp), tenantCodes);
     return dispatcher;
 });

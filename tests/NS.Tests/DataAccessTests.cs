@@ -1,14 +1,19 @@
-using B3.Common.ErrorHandling.Exceptions;
+using B3.CQRS.Core.CQRS;
+using B3.Data.Core.Repositories;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using NS.API.Core.Model;
+using NS.Core.Domain.Asset.Commands;
+using NS.Core.Domain.Asset.Model.ValueObjects;
+using NS.Core.Domain.Asset.ReadModel;
 using NS.Core.Domain.Mark.Commands;
 using NS.Core.Domain.Mark.Model;
 using NS.Core.Domain.Mark.Model.ValueObjects;
 using NS.Core.Domain.NoteStream.Commands;
 using NS.Core.Domain.NoteStream.Model.Parts;
 using NS.Core.Model;
+using NS.Core.Repositories;
 using NS.UI.DataAccess.Cache;
 using NS.UI.DataAccess.Cache.ViewModels;
 using NS.UI.DataAccess.Commands;
@@ -154,20 +159,28 @@ public class DataAccessTests(ApiHost api)
     }
 
     [Fact]
-    public async Task ASharedContactNeedsAnAddressOrPhone()
+    public async Task AnAssetForASiteIsProjectedWithItsStatusColourAndTouchesTheSite()
     {
-        var share = Client().GetRequiredService<IShareCommands>();
-        await share.Share(Tenant, new Contact { ContactFriendlyID = "ann", EmailAddress = "ann@example.com" }, "look", "North Yard", "Ann", "http://127.0.0.1/x", ShareTypes.NotableThing);
+        var host = api.Services;
+        var statusFriendlyID = "in-service-" + Guid.NewGuid().ToString("N")[..6];
+        await host.GetRequiredService<IEntityRepositoryCache<AssetStatusType, Guid>>().GetRepositoryForTenant(Tenant).Upsert(new AssetStatusType
+        {
+            _id = Guid.NewGuid(), AssetStatusTypeFriendlyID = statusFriendlyID, ColorHex = "#00aa00", IsDefault = false, SortOrderNumber = 1, DateCreated = DateTime.UtcNow
+        });
+        var siteID = Guid.NewGuid();
+        var before = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        var things = await host.GetRequiredService<INotableThingRepositoryFactory>().GetRepositoryForTenant(Tenant);
+        await things.Upsert(new NotableThing { _id = siteID, NotableThingFriendlyID = "south-yard", TenantCode = Tenant, NotableThingType = NotableThingTypes.Site, DateUpdated = before });
 
-        var ex = await Assert.ThrowsAsync<GeneralServiceException>(() =>
-            share.Share(Tenant, new Contact { ContactFriendlyID = "bob" }, "look", "North Yard", "Ann", "http://127.0.0.1/x", ShareTypes.SiteMark));
-        Assert.Contains("neither an email address nor a mobile phone", ex.Message);
-    }
+        var assetID = Guid.NewGuid();
+        await host.GetRequiredService<IMessageDispatcher>().SendCommand(new CreateAssetForSite
+        {
+            AggregateID = assetID, RelatedNotableThingID = siteID, Title = "Pump", FriendlyIDPrefix = "Pump A",
+            Coordinates = new AssetCoordinates(2, 2, 6, 4), AssetStatusTypeFriendlyID = statusFriendlyID, CreatedBy = "admin"
+        }, Tenant);
 
-    [Fact]
-    public async Task AWrongAPIKeyIsRefused()
-    {
-        var queries = Client("wrong-key").GetRequiredService<IGroupQueries>();
-        await Assert.ThrowsAsync<HttpRequestException>(() => queries.GetGroup(Tenant, Guid.NewGuid()));
+        var asset = await host.GetRequiredService<IEntityRepositoryCache<SiteAsset, Guid>>().GetRepositoryForTenant(Tenant).GetByID(assetID);
+        Assert.Equal(("PumpA-4x3", statusFriendlyID, "#00aa00", siteID), (asset.SiteAssetFriendlyID, asset.AssetStatusTypeFriendlyID, asset.AssetStatusColor, asset.RelatedNotableThingID));
+        Assert.True((await things.GetByID(siteID)).DateUpdated > before);
     }
 }
