@@ -19,10 +19,10 @@ public class FormAndDialogTests(ApiHost api) : ComponentTestContext(api)
     /// Types the note, picks a PNG, saves, and checks the API serves both URLs. bUnit's picked file
     /// has no browser behind it to resize an image, so it is picked as image/x-png, a type the forms upload as is.
     /// </summary>
-    async Task AssertSavedWithServedPhoto<T>(IRenderedComponent<T> cut, Func<Note> submitted) where T : class, Microsoft.AspNetCore.Components.IComponent
+    async Task AssertSavedWithServedPhoto<T>(IRenderedComponent<T> cut, Func<Note> submitted, byte[] photo = null) where T : class, Microsoft.AspNetCore.Components.IComponent
     {
         cut.Find("textarea#Content").Input("Pump is leaking");
-        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(Png(), "photo.png", contentType: "image/x-png"));
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(photo ?? Png(), "photo.png", contentType: "image/x-png"));
         await cut.Find("form").SubmitAsync();
         // The upload started when the file was picked; it fills the note's list when it ends.
         cut.WaitForAssertion(() => Assert.Single(submitted().FileAttachments), TimeSpan.FromSeconds(10));
@@ -59,7 +59,8 @@ public class FormAndDialogTests(ApiHost api) : ComponentTestContext(api)
             .Add(x => x.SiteMark, new SiteMark { Title = "New" }).Add(x => x.OnSubmit, s => submitted = s));
         cut.Find("input#Title").Input("Loose rail");
         cut.Find("#img_question").ParentElement!.Click();
-        await AssertSavedWithServedPhoto(cut, () => submitted.Note);
+        // A photo smaller than the form's multipart headers.
+        await AssertSavedWithServedPhoto(cut, () => submitted.Note, Png(1, 1));
         Assert.Equal((MarkTypes.QuestionMark, "Loose rail"), (submitted.MarkType, submitted.MarkLabel));
     }
 

@@ -1,3 +1,4 @@
+using B3.CQRS.Core.CQRS;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using NS.API.Core.Model;
@@ -9,6 +10,7 @@ using NS.UI.Components.SessionState;
 using NS.UI.Components.UIBackgroundTasks;
 using NS.UI.DataAccess.Cache.ViewModels;
 using NS.UI.DataAccess.Commands;
+using NS.UI.DataAccess.Commands.APICommands;
 using NS.UI.DataAccess.Commands.UICommands;
 using NS.UI.DataAccess.Queries;
 using NS.UI.DataAccess.Queries.APIQueries;
@@ -66,8 +68,9 @@ public class ScreenTests(ApiHost api) : ComponentTestContext(api)
     public void TheTimelineGroupsByMonthCollapsesAndAsksBeforeHiding()
     {
         static TimelineNote At(int month, int day, string content) => new(new Note { ID = Guid.NewGuid(), Content = content, DateCreated = new DateTime(2025, month, day, 20, 0, 0, DateTimeKind.Utc) });
-        var notes = new[] { At(1, 5, "first line\nsecond line"), At(1, 9, "january again"), At(2, 3, "february") };
-        notes[2].IsHideConfirmationVisible = true;
+        var notes = new[] { At(1, 5, "first line\nsecond line"), At(1, 9, "january again"), At(2, 1, "hidden"), At(2, 3, "february") };
+        notes[2].IsHidden = true;
+        notes[3].IsHideConfirmationVisible = true;
         var raised = new List<string>();
 
         var cut = Render<Timeline>(p => p
@@ -123,13 +126,21 @@ public class ScreenTests(ApiHost api) : ComponentTestContext(api)
         var commands = Get<INoteStreamUICommands>();
         var streamID = Guid.NewGuid();
         await commands.SendCreateNoteStreamForRecordCommand(Tenant, new CreateNoteStreamForRecord { AggregateID = streamID, TenantCode = Tenant, RelatedRecordID = streamID });
+        // A stream only this browser has yet: the API refuses its note until the stream reaches it.
+        var localStreamID = Guid.NewGuid();
+        var createLocalStream = new CreateNoteStreamForRecord { AggregateID = localStreamID, TenantCode = Tenant, RelatedRecordID = localStreamID };
+        await Get<IMessageDispatcher>().SendCommand(createLocalStream, Tenant);
         Services.SetOnline(false);
+        await commands.SendSaveNoteCommand(Tenant, new SaveNote { AggregateID = localStreamID, Note = new Note { ID = Guid.NewGuid(), NoteType = "General", Content = "refused at first", CreatedBy = "admin" } });
         await commands.SendSaveNoteCommand(Tenant, new SaveNote { AggregateID = streamID, Note = new Note { ID = Guid.NewGuid(), NoteType = "General", Content = "written offline", CreatedBy = "admin" } });
         Assert.False(await Get<INoteStreamAPIQueries>().HasNotes(Tenant, streamID));
 
         Services.SetOnline(true);
         Render<UIBackgroundTasksHandler>();
+        await Task.Delay(2000);
+        await Get<INoteStreamAPICommands>().SendCreateNoteStreamForRecordCommand(Tenant, createLocalStream);
         await Eventually(() => Get<INoteStreamAPIQueries>().HasNotes(Tenant, streamID));
+        Assert.True(await Get<INoteStreamAPIQueries>().HasNotes(Tenant, localStreamID));
     }
 
     [Fact]

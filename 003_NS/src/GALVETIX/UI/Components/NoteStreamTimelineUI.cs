@@ -136,8 +136,9 @@ public class NoteStreamTimelineUI : ComponentBase
 
         foreach (var group in GroupedNotes)
         {
-            // Materialised once so the index can tell which note comes first in the group.
+            // Materialised once so the index can tell which visible note comes first in the group.
             var notesInGroup = group.ToList();
+            var firstVisibleIndex = notesInGroup.FindIndex(groupNote => !groupNote.IsHidden);
 
             for (int index = 0; index < notesInGroup.Count; index++)
             {
@@ -160,9 +161,9 @@ public class NoteStreamTimelineUI : ComponentBase
                 builder.OpenElement(13, "span");
                 builder.AddAttribute(14, "class", "b3-events-timeline__col1");
                 builder.AddAttribute(15, ScopeAttribute);
-                // The year and month label goes only on the first note of a group; the other notes
-                // get just the spacer.
-                if (index == 0)
+                // The year and month label goes only on the first visible note of a group; the
+                // other notes get just the spacer.
+                if (index == firstVisibleIndex)
                 {
                     builder.OpenElement(16, "span");
                     builder.AddAttribute(17, "data-timeline-user-event-yearmonth");

@@ -222,9 +222,9 @@ namespace GALVETIX.UI.Components
             try
             {
                 _addAMessage = null;
-                // Clearing the selection to null hides the recipient list in the markup. The Share
-                // button state is not recomputed here.
-                _selectedContactFriendlyIDs = null;
+                // Clearing the selection to null hides the recipient list in the markup, and the
+                // property disables the Share button again.
+                SelectedContactFriendlyIDs = null;
                 _errorMessage = null;
                 
                 // The guard keeps visibility from being toggled twice when the dialog's own

@@ -205,9 +205,8 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
         try
         {
             _errorMessage = null;
-            // The name has one-second resolution and "hh" is a 12-hour clock. Uploads at 02:05:09
-            // and 14:05:09 on the same day both end in "020509".
-            string generatedFileName = DateTime.UtcNow.ToString("yyyyMMddhhmmss");
+            // The name is the UTC time on a 24-hour clock, down to the millisecond.
+            string generatedFileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
             generatedFileName += ".png";
 
             using (var client = new HttpClient())
@@ -215,6 +214,10 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
                 using (var content = new MultipartFormDataContent())
                 {
 
+                    // The streams handed in are filled by CopyToAsync and sit at their end.
+                    // StreamContent sends from, and sizes the file by, the position the stream has
+                    // when it is made, so the rewind comes first.
+                    memStream.Position = 0;
                     var fileContent = new StreamContent(memStream);
                     fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
                     content.Add(fileContent, "file", generatedFileName);
@@ -223,18 +226,14 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
                         content.Headers.ContentLength = content.Headers.ContentLength + memStream.Length;
 
                     var uriNoteFile = NoteClientAppConfigurationSnapshot.Value.NoteStreamAPIURL.EnsureNoLastSlash() + "/NoteFile/AddingThumbnail/" + ImageRelativeFilePath;
-                    // The streams handed in are filled by CopyToAsync and sit at their end.
-                    // Without rewinding, StreamContent would read from that position and post an
-                    // empty file.
-                    memStream.Position = 0;
                     var contentResponse = await client.PostAsync(uriNoteFile, content);
 
                     var deserialized = JsonConvert.DeserializeObject<Dictionary<string, object>>(await contentResponse.Content.ReadAsStringAsync());
 
-                    // A failed post is recognised only by an "error" key in the JSON body. A body
-                    // that is not a JSON object makes DeserializeObject throw, which lands in the
-                    // catch below.
-                    if (deserialized.ContainsKey("error"))
+                    // A failed post is recognised by its status or by an "error" key in the JSON
+                    // body. A body that is not a JSON object makes DeserializeObject throw, which
+                    // lands in the catch below.
+                    if (!contentResponse.IsSuccessStatusCode || deserialized.ContainsKey("error"))
                     {
                         throw new Exception("An error occurred posting content to " + uriNoteFile + ".  Error: " + deserialized.GetSafeStringValue("error"));
                     }

@@ -198,9 +198,8 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
     {
         try
         {
-            // The name has one-second resolution in UTC, so two uploads in the same second get the
-            // same name, such as "20240101120000.png".
-            var fileName = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+            // The name is the UTC time down to the millisecond, such as "20240101120000123.png".
+            var fileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
             fileName = $"{fileName}.png";
             {
 
@@ -220,8 +219,8 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
                     var responseString = await response.Content.ReadAsStringAsync();
                     IDictionary<string, object> responseValues = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(responseString);
 
-                    // A refused upload answers with an "error" key and no file.
-                    if (responseValues.ContainsKey("error"))
+                    // A refused upload answers with an error status or an "error" key, and no file.
+                    if (!response.IsSuccessStatusCode || responseValues.ContainsKey("error"))
                     {
                         throw new Exception($"An error occurred posting content to {url}.  Error: {responseValues.GetSafeStringValue("error")}");
                     }

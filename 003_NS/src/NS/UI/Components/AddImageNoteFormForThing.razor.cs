@@ -175,9 +175,9 @@ namespace NS.UI.Components
         {
             try
             {
-                // The name is the UTC time down to the second, and it always ends in .png whatever
-                // contentType is passed in.
-                var uploadedFileName = DateTime.UtcNow.ToString("yyyyMMddhhmmss");
+                // The name is the UTC time on a 24-hour clock down to the millisecond, and it always
+                // ends in .png whatever contentType is passed in.
+                var uploadedFileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
 
                 // Set the file extension for the file name.
                 uploadedFileName += ".png";
@@ -204,8 +204,8 @@ namespace NS.UI.Components
                         var response = await client.PostAsync(serviceURL, content);
                         var resultDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(await response.Content.ReadAsStringAsync());
 
-                        // A refused upload answers with an "error" key and no file.
-                        if (resultDictionary.ContainsKey("error"))
+                        // A refused upload answers with an error status or an "error" key, and no file.
+                        if (!response.IsSuccessStatusCode || resultDictionary.ContainsKey("error"))
                         {
                             throw new Exception($"An error occurred posting content to {serviceURL}.  Error: {resultDictionary.GetSafeStringValue("error")}");
                         }

@@ -129,6 +129,11 @@ namespace NS.UI.Components
             // friendly ID and title from the read-back mark, so the order of these three calls
             // matters.
             MarkViewModel? siteMark = await MarkQueries.GetByID(TenantCode, newMarkAndNoteStreamID);
+            // A mark not yet readable back is reported by SaveButtonClicked.
+            if (siteMark == null)
+            {
+                return null;
+            }
 
             await NoteStreamCommands.SendCreateNoteStreamForMarkCommand(TenantCode, new CreateNoteStreamForMark()
             {

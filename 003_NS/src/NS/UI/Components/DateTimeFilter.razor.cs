@@ -30,7 +30,7 @@ public partial class DateTimeFilterNS : ComponentBase, IDisposable
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(MinValue, MaxValue);
         }
     }
 

@@ -170,7 +170,7 @@ public partial class ShareNotableThingDialog : ComponentBase
             // The message and the selections are cleared before hiding, so reopening the dialog
             // starts empty.
             _addAMessage = null;
-            _selectedContactFriendlyIDs = null;
+            SelectedContactFriendlyIDs = null;
             _errorMessage = null;
 
             // The visibility callback and HideAsync run only while the dialog is shown, so closing

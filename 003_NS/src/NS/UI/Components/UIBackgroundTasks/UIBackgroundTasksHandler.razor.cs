@@ -74,9 +74,17 @@ namespace NS.UI.Components.UIBackgroundTasks
 
                         if (pendingQueueItem is not null)
                         {
-                            // An exception thrown while replaying a task leaves this loop and the
-                            // whole recursive chain, so no further retries run after it.
-                            await HandleTask(pendingQueueItem, _cancellationTokenSource.Token);
+                            try
+                            {
+                                await HandleTask(pendingQueueItem, _cancellationTokenSource.Token);
+                            }
+                            catch (Exception)
+                            {
+                                // A task that fails to replay goes back under its own key, so it is
+                                // the first one tried on the next pass, ten seconds on.
+                                await IndexedDb.UpdateItems(new List<UIBackgroundTaskQueueItem> { pendingQueueItem });
+                                break;
+                            }
                         }
 
                         if (pendingQueueItem is null)
