@@ -29,12 +29,12 @@ namespace NS.UI.DataAccess.Queries
         }
 
         /// <summary>
-        /// Tenant, field name and value go into the URL path unescaped, so a value holding a slash
-        /// or other reserved character changes the route.
+        /// Tenant, field name and value go into the URL path; the value is escaped, so a reserved
+        /// character in it stays part of the value.
         /// </summary>
         public virtual async Task<NoteThingViewModel[]> GetByFieldValue(string tenantCode, string fieldName, string fieldValue)
         {
-            var responseContent = await _httpClient.GetStringAsync($"NotableThing/{tenantCode}/{fieldName}/{fieldValue}");
+            var responseContent = await _httpClient.GetStringAsync($"NotableThing/{tenantCode}/{fieldName}/{Uri.EscapeDataString(fieldValue)}");
             var notableThings = JsonConvert.DeserializeObject<Core.Model.NotableThing[]>(responseContent);
 
             // A null JSON body deserializes to null, and Select then throws; an empty array

@@ -104,9 +104,8 @@ namespace NS.UI.DataAccess.Commands.APICommands
                 // This runs first so an unsupported type throws NotSupportedException before any
                 // bytes are decoded or sent.
                 var fileType = GetFileExtension(contentType);
-                // "hh" is the 12-hour clock, so names repeat every twelve hours; uploads within
-                // the same second also share a name.
-                var newFileName = DateTime.UtcNow.ToString("yyyyMMddhhmmss") + fileType;
+                // The name is the UTC time on a 24-hour clock, down to the millisecond.
+                var newFileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + fileType;
 
                 byte[] fileData = Convert.FromBase64String(fileBase64);
 
@@ -134,13 +133,11 @@ namespace NS.UI.DataAccess.Commands.APICommands
                 using (var client = new HttpClient())
                 {
                     var response = await client.PostAsync(uriNoteFile, content);
-                    // Any JSON object response is accepted whatever the HTTP status; a non-object
-                    // body makes deserialization throw.
+                    // A non-object body makes deserialization throw.
                     Dictionary<string, dynamic?> jsonResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(await response.Content.ReadAsStringAsync())!;
 
-                    // Failure is detected only by an "error" key in the JSON, not by the status
-                    // code.
-                    if (jsonResponse.ContainsKey("error") == true)
+                    // Failure is detected by the status code or by an "error" key in the JSON.
+                    if (!response.IsSuccessStatusCode || jsonResponse.ContainsKey("error") == true)
                     {
                         throw new Exception($"An error occurred posting content to {uriNoteFile}.  Error: {jsonResponse.GetSafeStringValue("error")}");
                     }

@@ -109,12 +109,10 @@ namespace NS.UI.DataAccess.Commands.UICommands
         /// </summary>
         public async Task<FileAttachment> UploadNoteFile(string fileBase64, string contentType, string imageRelativeFilePath)
         {
-            // The "hh" format is the 12-hour clock, so two uploads twelve hours apart in the same
-            // second get the same name, and two in one second always clash.
-            var imageFileNameForCache = DateTime.UtcNow.ToString("yyyyMMddhhmmss") + ".png";
-            // The data URL is always labelled image/png, whatever contentType says, so only PNG
-            // data displays correctly from it.
-            var imageDataUrl = HtmlImageHelper.GenerateDataUrl("image/png", fileBase64);
+            // The name is the UTC time on a 24-hour clock, down to the millisecond.
+            var imageFileNameForCache = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + ".png";
+            // The data URL is labelled with the file's own content type.
+            var imageDataUrl = HtmlImageHelper.GenerateDataUrl(contentType, fileBase64);
             var tempAttachment = new FileAttachment
             {
                 FileName = imageFileNameForCache,

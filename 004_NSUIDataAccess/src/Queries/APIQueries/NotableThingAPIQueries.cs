@@ -33,11 +33,11 @@ public class NotableThingAPIQueries: INotableThingAPIQueries
     }
     
     /// <summary>
-    /// Routes take the field name and value as path segments, so values are sent unescaped.
+    /// Routes take the field name and value as path segments; the value is escaped.
     /// </summary>
     public virtual async Task<NoteThingViewModel[]> GetByFieldValue(string tenantCode, string fieldName, string fieldValue)
         => JsonConvert.DeserializeObject<NotableThing[]>(await _httpClient.GetStringAsync(
-                $"NotableThing/{tenantCode}/{fieldName}/{fieldValue}"))
+                $"NotableThing/{tenantCode}/{fieldName}/{Uri.EscapeDataString(fieldValue)}"))
             .Select(q => new NoteThingViewModel(q)).ToArray();
 
     /// <summary>
