@@ -107,11 +107,16 @@ namespace NS.Core.Domain.NoteStream.Model
 
         public void Apply(NoteSaved e)
         {
-            // Notes are keyed by the event's Created time; a second event with the exact same
-            // timestamp is dropped and its note is lost from the stream.
-            if (!Notes.ContainsKey(e.Created))
+            // Notes are keyed by the event's Created time; another note saved at the exact same
+            // time goes one tick after it, so neither is lost.
+            var created = e.Created;
+            while (Notes.ContainsKey(created) && Notes[created].ID != e.Note.ID)
             {
-                Notes.Add(e.Created, e.Note);
+                created = created.AddTicks(1);
+            }
+            if (!Notes.ContainsKey(created))
+            {
+                Notes.Add(created, e.Note);
             }
         }
 
