@@ -110,7 +110,7 @@ namespace NS.Core.Domain.NoteStream.Model
             // Notes are keyed by the event's Created time; another note saved at the exact same
             // time goes one tick after it, so neither is lost.
             var created = e.Created;
-            while (Notes.ContainsKey(created) && Notes[created].ID != e.Note.ID)
+            while (Notes.TryGetValue(created, out var savedNote) && savedNote.ID != e.Note.ID)
             {
                 created = created.AddTicks(1);
             }

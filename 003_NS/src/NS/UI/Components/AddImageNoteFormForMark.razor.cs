@@ -222,9 +222,6 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
                     fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
                     content.Add(fileContent, "file", generatedFileName);
 
-                    if (content?.Headers?.ContentLength < memStream.Length && content?.Headers?.ContentLength != null)
-                        content.Headers.ContentLength = content.Headers.ContentLength + memStream.Length;
-
                     var uriNoteFile = NoteClientAppConfigurationSnapshot.Value.NoteStreamAPIURL.EnsureNoLastSlash() + "/NoteFile/AddingThumbnail/" + ImageRelativeFilePath;
                     var contentResponse = await client.PostAsync(uriNoteFile, content);
 
