@@ -12,12 +12,12 @@ namespace NS.Core.Validators
         /// Exactly ten digits, e.g. "(555) 123-4567" or "555.123.4567"; a "+1" prefix or an
         /// extension fails.
         /// </summary>
-        public const string Motif = @"^(\(?\d{3}\)?[-. ]?\d{3}[-. ]?\d{4})$";
+        public const string Pattern = @"^(\(?\d{3}\)?[-. ]?\d{3}[-. ]?\d{4})$";
 
         /// <summary>
         /// Null returns false rather than throwing.
         /// </summary>
         public static bool IsValid(string number)
-            => number != null && Regex.IsMatch(number, Motif);
+            => number != null && Regex.IsMatch(number, Pattern);
     }
 }

@@ -26,9 +26,9 @@ namespace NS.UI.DataAccess.Commands.APICommands
         /// </summary>
         public async Task SendCreateMarkForNotableThingCommand(string tenantCode, CreateMarkForNotableThing createMarkForNotableThing)
         {
-            var notesJson = createMarkForNotableThing.ToJson();
+            var markJson = createMarkForNotableThing.ToJson();
             var result = await _httpClient.PostAsync($"MarkCommands/{tenantCode}/CreateMarkForNotableThing",
-                new StringContent(notesJson, System.Text.Encoding.UTF8, "application/json"));
+                new StringContent(markJson, System.Text.Encoding.UTF8, "application/json"));
 
             // Any non-2xx status is treated as failure; the response body is passed to the
             // exception for the user-facing message.

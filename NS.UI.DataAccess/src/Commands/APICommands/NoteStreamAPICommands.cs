@@ -103,9 +103,9 @@ namespace NS.UI.DataAccess.Commands.APICommands
             {
                 // This runs first so an unsupported type throws NotSupportedException before any
                 // bytes are decoded or sent.
-                var fileType = GetFileExtension(contentType);
+                var fileExtension = GetFileExtension(contentType);
                 // The name is the UTC time on a 24-hour clock, down to the millisecond.
-                var newFileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + fileType;
+                var newFileName = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + fileExtension;
 
                 byte[] fileData = Convert.FromBase64String(fileBase64);
 

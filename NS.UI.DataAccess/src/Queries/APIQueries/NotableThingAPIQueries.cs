@@ -45,10 +45,10 @@ public class NotableThingAPIQueries: INotableThingAPIQueries
     /// </summary>
     public virtual async Task<NoteThingViewModel> GetByID(string tenantCode, Guid id)
     {
-        var things = JsonConvert.DeserializeObject<NotableThing>(await _httpClient.GetStringAsync(
+        var thing = JsonConvert.DeserializeObject<NotableThing>(await _httpClient.GetStringAsync(
             $"NotableThing/{tenantCode}/{id}"));
         
-        return new NoteThingViewModel(things);
+        return new NoteThingViewModel(thing);
     }
 
     public async Task<IEnumerable<NoteThingViewModel>> Get(string tenantCode, Guid noteThingID)

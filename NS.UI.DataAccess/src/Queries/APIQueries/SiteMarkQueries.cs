@@ -44,17 +44,17 @@ public class SiteMarkQueries: ISiteMarkAPIQueries
         }
         
         // Only title, the two friendly IDs and the ID are copied into the view model.
-        var communityBuilder = JsonConvert.DeserializeObject<SiteMark>(await _httpClient.GetStringAsync(
+        var siteMark = JsonConvert.DeserializeObject<SiteMark>(await _httpClient.GetStringAsync(
             $"SiteMarkQueries/{tenantCode}/{id}"));
 
-        if (communityBuilder != null)
+        if (siteMark != null)
         {
             return new MarkViewModel()
             {
-                Title = communityBuilder.Title,
-                MarkFriendlyID = communityBuilder.MarkFriendlyID,
-                FriendlyID = communityBuilder.FriendlyID,
-                _id = communityBuilder._id
+                Title = siteMark.Title,
+                MarkFriendlyID = siteMark.MarkFriendlyID,
+                FriendlyID = siteMark.FriendlyID,
+                _id = siteMark._id
             };
         }
 

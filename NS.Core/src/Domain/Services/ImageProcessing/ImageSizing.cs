@@ -19,12 +19,12 @@ namespace NS.Core.Domain.Services.ImageProcessing
             using var image = SKImage.FromBitmap(resizedBitmap);
             // Quality is 50 on a 0–100 scale; lossless formats such as PNG ignore it.
             using var data = image.Encode(MimeTypeMapping.GetSkiaSharpImageFormatFromExtension(extension), 50);
-            var data2 = new MemoryStream();
-            data.SaveTo(data2);
+            var resizedStream = new MemoryStream();
+            data.SaveTo(resizedStream);
             // Rewound so the caller reads from the start; the caller owns and disposes the stream.
-            data2.Seek(0, SeekOrigin.Begin);
+            resizedStream.Seek(0, SeekOrigin.Begin);
 
-            return data2;
+            return resizedStream;
         }
     }
 }

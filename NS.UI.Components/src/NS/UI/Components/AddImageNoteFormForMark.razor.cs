@@ -115,10 +115,10 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
     /// Only the button for the current type gets the highlight background. The others get no inline
     /// style.
     /// </summary>
-    private string GetButtonStyle(MarkTypes buttonTypes)
+    private string GetButtonStyle(MarkTypes buttonType)
     {
         // Return the style for the selected button
-        if (_selectedMarkType != buttonTypes)
+        if (_selectedMarkType != buttonType)
             return "";
 
         return "background-color: #C2CFE0;";
@@ -182,8 +182,8 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
                 // the whole string is decoded.
                 string trimmed = imgUrl[(imgUrl.IndexOf(',') + 1)..];
                     
-                byte[] octetStream = Convert.FromBase64String(trimmed);
-                memStream = new MemoryStream(octetStream);
+                byte[] imgData = Convert.FromBase64String(trimmed);
+                memStream = new MemoryStream(imgData);
 
 
                 // The content type is always sent as image/png, whatever the data URL prefix says.

@@ -125,13 +125,13 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
             {
                 // Captions are hidden only when both Portrait() and Mobile() return true. This is
                 // re-evaluated after every render except the first.
-                var isLandScape = await BlazorCurrentDeviceService.Portrait();
-                if (isLandScape)
+                var hideIconCaptions = await BlazorCurrentDeviceService.Portrait();
+                if (hideIconCaptions)
                 {
-                    isLandScape = await BlazorCurrentDeviceService.Mobile();
+                    hideIconCaptions = await BlazorCurrentDeviceService.Mobile();
                 }
 
-                _hideIconCaptions = isLandScape;
+                _hideIconCaptions = hideIconCaptions;
             }
         }
         catch (Exception e)

@@ -56,9 +56,9 @@ namespace NS.UI.Components
         /// <summary>
         /// Only the button matching the selected type gets the highlight background.
         /// </summary>
-        private String GetButtonStyle(MarkTypes buttonTypes)
+        private String GetButtonStyle(MarkTypes buttonType)
         {
-            if (_selectedMarkType != buttonTypes)
+            if (_selectedMarkType != buttonType)
             {
                 return "";
             }
