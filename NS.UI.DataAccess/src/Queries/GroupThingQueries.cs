@@ -83,7 +83,7 @@ namespace NS.UI.DataAccess.Queries
                 $"Response body: {(string.IsNullOrWhiteSpace(responseBody) ? "(empty)" : responseBody)}",
                 $"Try again",
                 dependencyName,
-                (IDictionary<string, object>?)null);
+                null);
         }
     }
 }

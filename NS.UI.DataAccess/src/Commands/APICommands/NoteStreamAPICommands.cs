@@ -34,8 +34,7 @@ namespace NS.UI.DataAccess.Commands.APICommands
         public virtual async Task SendSaveNoteCommand(string tenantCode, SaveNote saveNote)
         {
             var notesJson = saveNote.ToJson();
-            HttpResponseMessage result;
-            result = await _httpClient.PostAsync($"NoteStreamCommands/{tenantCode}/SaveNote",
+            var result = await _httpClient.PostAsync($"NoteStreamCommands/{tenantCode}/SaveNote",
                 new StringContent(notesJson, System.Text.Encoding.UTF8, "application/json"));
 
             // A failed response is logged and then thrown, so callers must catch it; nothing is
@@ -137,7 +136,7 @@ namespace NS.UI.DataAccess.Commands.APICommands
                     Dictionary<string, dynamic?> jsonResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(await response.Content.ReadAsStringAsync())!;
 
                     // Failure is detected by the status code or by an "error" key in the JSON.
-                    if (!response.IsSuccessStatusCode || jsonResponse.ContainsKey("error") == true)
+                    if (!response.IsSuccessStatusCode || jsonResponse.ContainsKey("error"))
                     {
                         throw new Exception($"An error occurred posting content to {uriNoteFile}.  Error: {jsonResponse.GetSafeStringValue("error")}");
                     }

@@ -57,7 +57,7 @@ public sealed class NotableThingUICommands : INotableThingUICommands
         }
 
         // Update the local index.
-        await ((IEntityRepositoryLite<NoteThingViewModel, Guid>)_noteThingRepositoryCache.GetRepositoryForTenant(tenantCode))
+        await _noteThingRepositoryCache.GetRepositoryForTenant(tenantCode)
             .Upsert(notableThing, false);
     }
 }

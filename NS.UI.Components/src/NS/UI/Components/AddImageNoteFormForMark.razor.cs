@@ -176,14 +176,13 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
             // MobileUploadedFile.
             if (!string.IsNullOrEmpty(imgUrl))
             {
-                MemoryStream memStream;
                 // Drops everything up to and including the first comma, so
                 // "data:image/png;base64,QUJD" leaves "QUJD". With no comma, IndexOf gives -1, so
                 // the whole string is decoded.
                 string trimmed = imgUrl[(imgUrl.IndexOf(',') + 1)..];
                     
                 byte[] imgData = Convert.FromBase64String(trimmed);
-                memStream = new MemoryStream(imgData);
+                MemoryStream memStream = new MemoryStream(imgData);
 
 
                 // The content type is always sent as image/png, whatever the data URL prefix says.
@@ -486,7 +485,7 @@ public class AddImageNoteFormForMark : ComponentBase, IAsyncDisposable
         builder.OpenComponent<InputFile>(74);
         builder.AddComponentParameter(75, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, MobileUploadedFile));
         // Asks mobile browsers to open the rear camera for the photo.
-        builder.AddComponentParameter(76, "AdditionalAttributes", (IDictionary<string, object>)new Dictionary<string, object>() { { "capture", "environment" } });
+        builder.AddComponentParameter(76, "AdditionalAttributes", new Dictionary<string, object>() { { "capture", "environment" } });
         builder.CloseComponent();
         builder.CloseElement();
         builder.CloseElement();

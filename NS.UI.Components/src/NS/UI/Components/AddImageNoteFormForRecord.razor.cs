@@ -387,7 +387,7 @@ public class AddImageNoteFormForRecord : ComponentBase, IAsyncDisposable
         builder.OpenComponent<InputFile>(27);
         builder.AddComponentParameter(28, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, MobileUploadedFile));
         // "environment" asks mobile browsers to open the rear camera instead of a file list.
-        builder.AddComponentParameter(29, "AdditionalAttributes", (IDictionary<string, object>)new Dictionary<string, object> { { "capture", "environment" } });
+        builder.AddComponentParameter(29, "AdditionalAttributes", new Dictionary<string, object> { { "capture", "environment" } });
         builder.CloseComponent();
         builder.CloseElement();
         builder.CloseElement();
